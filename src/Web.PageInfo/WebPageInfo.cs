@@ -34,6 +34,7 @@ namespace PribeVex.Web
 			Lic.CheckLic();
 
 			_sEncoding="";
+			_sContent="";
 
 			ClearInternal();
 		}
@@ -379,7 +380,7 @@ namespace PribeVex.Web
 							{
 								if(mMatches.Groups[1].Value.IndexOf("http://")<0 && mMatches.Groups[1].Value.IndexOf("ftp://")<0 && mMatches.Groups[1].Value.IndexOf("mailto:")<0)
 								{
-									if(Path.GetFileName(URL)!=URL.Replace("http://","").Replace("ftp://",""))
+									if(!Path.GetFileName(URL).Equals("") && Path.GetFileName(URL)!=URL.Replace("http://","").Replace("ftp://",""))
 									{
 										sFile=URL.Replace(Path.GetFileName(URL),"")+"/"+mMatches.Groups[1].Value;
 									}
@@ -431,7 +432,7 @@ namespace PribeVex.Web
 							{		
 								if(mMatches.Groups[1].Value.Split('.').Length<3)
 								{
-									if(Path.GetFileName(URL)!=URL.Replace("http://","").Replace("ftp://",""))
+									if(!Path.GetFileName(URL).Equals("") && Path.GetFileName(URL)!=URL.Replace("http://","").Replace("ftp://",""))
 									{
 										sFile=URL.Replace(Path.GetFileName(URL),"")+"/"+mMatches.Groups[1].Value;
 									}
