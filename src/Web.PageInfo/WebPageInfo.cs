@@ -10,13 +10,13 @@ namespace PribeVex.Web
 {
 	public class WebPageInfo
 	{
-		private string _sFlashParser=@".*value=['""]*([^'""]*\.swf).*";
+		private string _sFlashParser=@".*?value=['""]*([^'""]*\.swf).*?";
 		private string _sTitleParser=@"<title>(.*)</title>";
 		private string _sImgParser=@"<img[^<>]*\ssrc=['""]*([^'""\s><]*\.*)['""]*[^<>]*>";
 		private string _sLinkParser=@"<a[^<>]*\shref=['""]*([^'""\s><]*)['""]*[^><]*>";
 		private string _sFrameParser=@"<frame[^<>]*\ssrc=['""]*([^'""\s><]*)['""\s]*[^<>]*>";
 		private string _sMetaTagParser=@"(<meta\s[^><]*>)";
-		private string _sAttributeTemplateParser=@"\s{0}\s*=\s*['""]*([^='""><]*)['""]*[\s>]";
+		private string _sAttributeTemplateParser=@"\s{0}\s*=\s*(?<q>['""]?)([^><]*?)\k<q>[\s>]";
 
 		private string _sURL;
 		private string _sContent;
@@ -45,9 +45,9 @@ namespace PribeVex.Web
 			
 			try
 			{
-				if(Path.GetFileName(sBaseURL)!=sBaseURL.Replace("http://","").Replace("ftp://",""))
+				if(Path.GetFileName(sBaseURL)!=sBaseURL.Replace("http://","").Replace("https://","").Replace("ftp://",""))
 				{
-					sBaseURL=sBaseURL.Replace(Path.GetFileName(sBaseURL),"");
+					sBaseURL=sBaseURL.Substring(0,sBaseURL.Length-Path.GetFileName(sBaseURL).Length);
 				}
 			
 				if(sBaseURL.LastIndexOf("/")==sBaseURL.Length-1)
@@ -55,7 +55,7 @@ namespace PribeVex.Web
 					sBaseURL=String.Join("/",sBaseURL.Split('/'),0,sBaseURL.Split('/').Length-1);
 				}
 				
-				if(sRelatedURL.Split('.').Length<3 || sRelatedURL.IndexOf("./")==0 || sRelatedURL.IndexOf("../")==0)
+				if(sRelatedURL.IndexOf("//")<0 || sRelatedURL.IndexOf("./")==0 || sRelatedURL.IndexOf("../")==0)
 				{
 					if(sRelatedURL.IndexOf("./")==0)
 					{
@@ -72,7 +72,7 @@ namespace PribeVex.Web
 				}
 				else
 				{
-					sReturn=sRelatedURL;
+					sReturn=(sRelatedURL.IndexOf("//")==0?sBaseURL.Substring(0,sBaseURL.IndexOf(":")+1):"")+sRelatedURL;
 				}
 			}
 			catch(Exception)
@@ -162,7 +162,7 @@ namespace PribeVex.Web
 
 					for(i=0;i<arrContent.Length;i++)
 					{
-						if(arrContent[i].IndexOf(".swf")>0)
+						if(arrContent[i].ToLower().IndexOf(".swf")>0)
 						{
 							for(mMatches=regExp.Match(arrContent[i]);mMatches.Success;mMatches=mMatches.NextMatch())
 							{
@@ -197,7 +197,7 @@ namespace PribeVex.Web
 
 					for(i=0;i<arrContent.Length;i++)
 					{
-						if(arrContent[i].IndexOf("<img")>-1)
+						if(arrContent[i].ToLower().IndexOf("<img")>-1)
 						{
 							for(mMatches=regExp.Match(arrContent[i]);mMatches.Success;mMatches=mMatches.NextMatch())
 							{
@@ -374,15 +374,15 @@ namespace PribeVex.Web
 
 					for(i=0;i<arrContent.Length;i++)
 					{
-						if(arrContent[i].IndexOf("<a")>-1)
+						if(arrContent[i].ToLower().IndexOf("<a")>-1)
 						{
 							for(mMatches=regExp.Match(arrContent[i]);mMatches.Success;mMatches=mMatches.NextMatch())
 							{
-								if(mMatches.Groups[1].Value.IndexOf("http://")<0 && mMatches.Groups[1].Value.IndexOf("ftp://")<0 && mMatches.Groups[1].Value.IndexOf("mailto:")<0)
+								if(mMatches.Groups[1].Value.IndexOf("//")<0 && mMatches.Groups[1].Value.IndexOf("mailto:")<0 && mMatches.Groups[1].Value.IndexOf("javascript:")<0)
 								{
-									if(!Path.GetFileName(URL).Equals("") && Path.GetFileName(URL)!=URL.Replace("http://","").Replace("ftp://",""))
+									if(!Path.GetFileName(URL).Equals("") && Path.GetFileName(URL)!=URL.Replace("http://","").Replace("https://","").Replace("ftp://",""))
 									{
-										sFile=URL.Replace(Path.GetFileName(URL),"")+"/"+mMatches.Groups[1].Value;
+										sFile=URL.Substring(0,URL.Length-Path.GetFileName(URL).Length)+"/"+mMatches.Groups[1].Value;
 									}
 									else
 									{
@@ -391,7 +391,7 @@ namespace PribeVex.Web
 								}
 								else
 								{
-									sFile=mMatches.Groups[1].Value;
+									sFile=(mMatches.Groups[1].Value.IndexOf("//")==0?URL.Substring(0,URL.IndexOf(":")+1):"")+mMatches.Groups[1].Value;
 								}
 							
 								sFile=sFile.Replace("//","/").Replace(":/","://");
@@ -426,15 +426,15 @@ namespace PribeVex.Web
 
 					for(i=0;i<arrContent.Length;i++)
 					{
-						if(arrContent[i].IndexOf("<frame")>-1)
+						if(arrContent[i].ToLower().IndexOf("<frame")>-1)
 						{
 							for(mMatches=regExp.Match(arrContent[i]);mMatches.Success;mMatches=mMatches.NextMatch())
 							{		
-								if(mMatches.Groups[1].Value.Split('.').Length<3)
+								if(mMatches.Groups[1].Value.IndexOf("//")<0)
 								{
-									if(!Path.GetFileName(URL).Equals("") && Path.GetFileName(URL)!=URL.Replace("http://","").Replace("ftp://",""))
+									if(!Path.GetFileName(URL).Equals("") && Path.GetFileName(URL)!=URL.Replace("http://","").Replace("https://","").Replace("ftp://",""))
 									{
-										sFile=URL.Replace(Path.GetFileName(URL),"")+"/"+mMatches.Groups[1].Value;
+										sFile=URL.Substring(0,URL.Length-Path.GetFileName(URL).Length)+"/"+mMatches.Groups[1].Value;
 									}
 									else
 									{
@@ -443,7 +443,7 @@ namespace PribeVex.Web
 								}
 								else
 								{
-									sFile=mMatches.Groups[1].Value;
+									sFile=(mMatches.Groups[1].Value.IndexOf("//")==0?URL.Substring(0,URL.IndexOf(":")+1):"")+mMatches.Groups[1].Value;
 								}
 
 								sFile=sFile.Replace("//","/").Replace(":/","://");

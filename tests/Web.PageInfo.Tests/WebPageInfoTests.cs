@@ -19,19 +19,22 @@ namespace PribeVex.Web.Tests
 
 		static WebPageInfoTests()
 		{
-			_dictPages["/dir/page.html"]=System.Text.Encoding.ASCII.GetBytes(
+			_dictPages["/pages/page"]=System.Text.Encoding.ASCII.GetBytes(
 				"<html><head>\n<title>\n  Test page\n</title>\n"+
 				"<meta name=\"Keywords\" lang=\"en\" content=\"a, b ,c\">\n"+
 				"<meta name=\"keywords\" lang=\"de\" content=\"d\">\n"+
-				"<meta name=\"description\" lang=\"en\" content=\" A test page \">\n"+
+				"<meta name=\"description\" lang=\"en\" content=\" Joe's test page \">\n"+
 				"</head><body>\n"+
 				"<a href=\"x.html\">x</a> <a href=\"http://example.org/y.html\">y</a> <a href=\"x.html\">x</a>\n"+
-				"<a href=\"ftp://example.org/f.zip\">f</a> <a href=\"mailto:a@b.c\">m</a>\n"+
-				"<img src=\"a.gif\"> <img src=\"./c.gif\"> <img src=\"../b.gif\">\n"+
-				"<frameset><frame src=\"top.html\"></frameset>\n"+
-				"<object><param name=\"movie\" value=\"movie.swf\"></object>\n"+
+				"<a href=\"https://example.org/s.html\">s</a> <a href=\"javascript:void(0)\">j</a> <a href=\"//example.org/p.html\">p</a>\n"+
+				"<A HREF=\"ftp://example.org/f.zip\">f</A> <A HREF=\"mailto:a@b.c\">m</A>\n"+
+				"<IMG SRC=\"a.gif\"> <IMG SRC=\"./c.gif\"> <IMG SRC=\"../b.gif\">\n"+
+				"<img src=\"http://intranet/d.gif\"> <img src=\"//example.org/e.gif\"> <img src=\"f.min.gif\">\n"+
+				"<FRAMESET><FRAME SRC=\"top.html\"><FRAME SRC=\"http://intranet/f.html\"><FRAME SRC=\"menu.v2.html\"><FRAME SRC=\"//example.org/g.html\"></FRAMESET>\n"+
+				"<object><param name=\"movie\" value=\"movie.swf\"></object><object><param name=\"movie\" value=\"b.swf\"></object>\n"+
+				"<OBJECT><PARAM NAME=\"movie\" VALUE=\"C.SWF\"></OBJECT>\n"+
 				"</body></html>\n");
-			_dictPages["/"]=System.Text.Encoding.ASCII.GetBytes("<html><body><a href=\"d/p.html\">p</a><frame src=\"top.html\"></body></html>");
+			_dictPages["/"]=System.Text.Encoding.ASCII.GetBytes("<html><body><a href=\"d/p.html\">p</a><frame src=\"top.html\"><img src=\"http://example.org/i.gif\"></body></html>");
 			_dictPages["/ru.html"]=System.Text.Encoding.GetEncoding("windows-1251").GetBytes("<html><head><title>\u041f\u0440\u0438\u0432\u0435\u0442</title></head></html>");
 
 			TcpListener objPort=new TcpListener(IPAddress.Loopback,0);
@@ -102,9 +105,9 @@ namespace PribeVex.Web.Tests
 		[Fact]
 		public void NavigateAddsHttp()
 		{
-			WebPageInfo objPage=Open("/dir/page.html");
+			WebPageInfo objPage=Open("/pages/page");
 
-			Assert.Equal("http://"+_sHost+"/dir/page.html",objPage.URL);
+			Assert.Equal("http://"+_sHost+"/pages/page",objPage.URL);
 			Assert.Equal("Test page",objPage.Title);
 		}
 
@@ -150,40 +153,41 @@ namespace PribeVex.Web.Tests
 		[Fact]
 		public void Links()
 		{
-			Assert.Equal(new string[]{"http://"+_sHost+"/dir/x.html","http://example.org/y.html","ftp://example.org/f.zip","mailto:a@b.c"},Open("/dir/page.html").Links.ToArray());
+			Assert.Equal(new string[]{"http://"+_sHost+"/pages/x.html","http://example.org/y.html","https://example.org/s.html","javascript:void(0)","http://example.org/p.html","ftp://example.org/f.zip","mailto:a@b.c"},Open("/pages/page").Links.ToArray());
 		}
 
 		[Fact]
-		public void LinksAndFramesOfFolderURL()
+		public void ResourcesOfFolderURL()
 		{
 			WebPageInfo objPage=Open("/");
 
 			Assert.Equal(new string[]{"http://"+_sHost+"/d/p.html"},objPage.Links.ToArray());
 			Assert.Equal(new string[]{"http://"+_sHost+"/top.html"},objPage.Frames.ToArray());
+			Assert.Equal(new string[]{"http://example.org/i.gif"},objPage.Images.ToArray());
 		}
 
 		[Fact]
 		public void Images()
 		{
-			Assert.Equal(new string[]{"http://"+_sHost+"/dir/a.gif","http://"+_sHost+"/dir/c.gif","http://"+_sHost+"/b.gif"},Open("/dir/page.html").Images.ToArray());
+			Assert.Equal(new string[]{"http://"+_sHost+"/pages/a.gif","http://"+_sHost+"/pages/c.gif","http://"+_sHost+"/b.gif","http://intranet/d.gif","http://example.org/e.gif","http://"+_sHost+"/pages/f.min.gif"},Open("/pages/page").Images.ToArray());
 		}
 
 		[Fact]
 		public void Frames()
 		{
-			Assert.Equal(new string[]{"http://"+_sHost+"/dir/top.html"},Open("/dir/page.html").Frames.ToArray());
+			Assert.Equal(new string[]{"http://"+_sHost+"/pages/top.html","http://intranet/f.html","http://"+_sHost+"/pages/menu.v2.html","http://example.org/g.html"},Open("/pages/page").Frames.ToArray());
 		}
 
 		[Fact]
 		public void Flashes()
 		{
-			Assert.Equal(new string[]{"http://"+_sHost+"/dir/movie.swf"},Open("/dir/page.html").Flashes.ToArray());
+			Assert.Equal(new string[]{"http://"+_sHost+"/pages/movie.swf","http://"+_sHost+"/pages/b.swf","http://"+_sHost+"/pages/C.SWF"},Open("/pages/page").Flashes.ToArray());
 		}
 
 		[Fact]
 		public void KeyWords()
 		{
-			KeyWordsCollection arrKeyWords=Open("/dir/page.html").KeyWords;
+			KeyWordsCollection arrKeyWords=Open("/pages/page").KeyWords;
 
 			Assert.Equal(2,arrKeyWords.Count);
 			Assert.Equal("en",arrKeyWords[0].Lang);
@@ -194,10 +198,10 @@ namespace PribeVex.Web.Tests
 		[Fact]
 		public void Descriptions()
 		{
-			PageDescriptionTag objDescription=(PageDescriptionTag)Assert.Single(Open("/dir/page.html").Descriptions);
+			PageDescriptionTag objDescription=(PageDescriptionTag)Assert.Single(Open("/pages/page").Descriptions);
 
 			Assert.Equal("en",objDescription.Lang);
-			Assert.Equal("A test page",objDescription.Description);
+			Assert.Equal("Joe's test page",objDescription.Description);
 		}
 	}
 }
