@@ -230,7 +230,7 @@ namespace PribeVex.Web
 					Match mMatchesTag;
 
 					Regex regExpAttr;
-					Match mMatcesAttr;
+					Match mMatchesAttr;
 
 					PageKeyWordTag objParsedTag;
 
@@ -241,23 +241,23 @@ namespace PribeVex.Web
 							for(mMatchesTag=regExpTag.Match(arrContent[i]);mMatchesTag.Success;mMatchesTag=mMatchesTag.NextMatch())
 							{		
 								regExpAttr=new Regex(_sAttributeTemplateParser.Replace("{0}","name"),RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace);
-								mMatcesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);
-								if(regExpAttr.IsMatch(mMatchesTag.Groups[1].Value) && mMatcesAttr.Groups[1].Value.ToLower().Equals("keywords"))
+								mMatchesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);
+								if(regExpAttr.IsMatch(mMatchesTag.Groups[1].Value) && mMatchesAttr.Groups[1].Value.ToLower().Equals("keywords"))
 								{
 									objParsedTag=new PageKeyWordTag();
 
 									regExpAttr=new Regex(_sAttributeTemplateParser.Replace("{0}","lang"),RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace);
 									if(regExpAttr.IsMatch(mMatchesTag.Groups[1].Value))
 									{
-										mMatcesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);		
-										objParsedTag.Lang=mMatcesAttr.Groups[1].Value;
+										mMatchesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);		
+										objParsedTag.Lang=mMatchesAttr.Groups[1].Value;
 									}
 
 									regExpAttr=new Regex(_sAttributeTemplateParser.Replace("{0}","content"),RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace);
 									if(regExpAttr.IsMatch(mMatchesTag.Groups[1].Value))
 									{
-										mMatcesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);		
-										objParsedTag.KeyWords=mMatcesAttr.Groups[1].Value.Replace(" ,",",").Replace(", ",",").Split(',');
+										mMatchesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);		
+										objParsedTag.KeyWords=mMatchesAttr.Groups[1].Value.Replace(" ,",",").Replace(", ",",").Split(',');
 									}
 				
 									if(!_arrKeyWords.Contains(objParsedTag))
@@ -289,7 +289,7 @@ namespace PribeVex.Web
 					Match mMatchesTag;
 
 					Regex regExpAttr;
-					Match mMatcesAttr;
+					Match mMatchesAttr;
 
 					PageDescriptionTag objParsedTag;
 
@@ -300,24 +300,24 @@ namespace PribeVex.Web
 							for(mMatchesTag=regExpTag.Match(arrContent[i]);mMatchesTag.Success;mMatchesTag=mMatchesTag.NextMatch())
 							{		
 								regExpAttr=new Regex(_sAttributeTemplateParser.Replace("{0}","name"),RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace);
-								mMatcesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);
+								mMatchesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);
 								
-								if(regExpAttr.IsMatch(mMatchesTag.Groups[1].Value) && mMatcesAttr.Groups[1].Value.ToLower().Equals("description"))
+								if(regExpAttr.IsMatch(mMatchesTag.Groups[1].Value) && mMatchesAttr.Groups[1].Value.ToLower().Equals("description"))
 								{
 									objParsedTag=new PageDescriptionTag();
 									
 									regExpAttr=new Regex(_sAttributeTemplateParser.Replace("{0}","lang"),RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace);
 									if(regExpAttr.IsMatch(mMatchesTag.Groups[1].Value))
 									{
-										mMatcesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);		
-										objParsedTag.Lang=mMatcesAttr.Groups[1].Value;
+										mMatchesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);		
+										objParsedTag.Lang=mMatchesAttr.Groups[1].Value;
 									}
 
 									regExpAttr=new Regex(_sAttributeTemplateParser.Replace("{0}","content"),RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace);
 									if(regExpAttr.IsMatch(mMatchesTag.Groups[1].Value))
 									{
-										mMatcesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);		
-										objParsedTag.Description=mMatcesAttr.Groups[1].Value.Trim();
+										mMatchesAttr=regExpAttr.Match(mMatchesTag.Groups[1].Value);		
+										objParsedTag.Description=mMatchesAttr.Groups[1].Value.Trim();
 									}
 			
 									if(!_arrDescriptions.Contains(objParsedTag))
